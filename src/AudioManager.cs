@@ -90,8 +90,8 @@ public class AudioManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs at load before any Awake, so Instance is still null here and reading
-    /// Instance.OnSceneLoaded throws instead of subscribing.
+    /// Runs once after the first scene's Awake (the attribute's default), so Instance is set here
+    /// and every later scene load reaches OnSceneLoaded.
     /// </summary>
     [RuntimeInitializeOnLoadMethod]
     private static void RegisterSceneLoad()

@@ -26,8 +26,8 @@ public class MidDecoder : MonoBehaviour
     private void Update()
     {
         // Converts one note per frame, so a file with N notes takes N frames to queue; array stays
-        // null if loading failed or there were no notes, and midiFile must then be checked first.
-        if (midiFile != null && number < array.Length)
+        // null if loading failed or there were no notes, so it is checked first.
+        if (array != null && number < array.Length)
         {
             SaveData();
             number++;
@@ -44,8 +44,8 @@ public class MidDecoder : MonoBehaviour
             Debug.Log("Notes Count: " + notes.Count);
             if (notes.Count > 0)
             {
-                // array is only assigned when notes exist, so Update relies on midiFile being
-                // non-null with notes; an empty file leaves array null.
+                // array is only assigned when notes exist; an empty file leaves it null, which
+                // Update checks.
                 array = new Note[notes.Count];
                 
                 notes.CopyTo(array, 0);

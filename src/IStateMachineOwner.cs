@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the owner of a MyStateMachine; the states receive it in Init.
+/// </summary>
+public interface IStateMachineOwner
+{
+}

@@ -43,11 +43,11 @@ public abstract class GameTest
     }
 
     /// <summary>
-    /// Runs frames until the music reaches the given time.
+    /// Runs frames until the music reaches the given time, for at most 100 s.
     /// </summary>
     protected static void RunTo(float musicTime)
     {
-        while (AudioManager.audioBGM.time < musicTime)
+        for (int frame = 0; frame < 6000 && AudioManager.audioBGM.time < musicTime; frame++)
         {
             Engine.Step(Frame);
         }

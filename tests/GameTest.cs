@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -70,14 +72,33 @@ public abstract class GameTest
         Named<Button>(name).onClick.Invoke();
     }
 
-    protected static T Find<T>() where T : Object
+    protected static T Find<T>() where T : UnityEngine.Object
     {
-        return Object.FindObjectsOfType<T>().FirstOrDefault();
+        return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
     }
 
     protected static T Named<T>(string name) where T : Component
     {
-        return Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name);
+        return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name);
+    }
+
+    /// <summary>
+    /// What the engine and the scripts write to the console while the action runs.
+    /// </summary>
+    protected static string Output(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
     }
 
     protected static EState State

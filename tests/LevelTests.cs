@@ -46,14 +46,24 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void TouchingAnEnemyBodyKills()
+    public void TouchingAnEnemyBodyKillsAndTheSectionsEnemiesComeBack()
     {
         StartGame();
         RunTo(3f);
         Tap(KeyCode.D);
-        RunTo(4.3f);
+        RunTo(4.15f);
+        Tap(KeyCode.J);
+        RunTo(5.65f);
+        Tap(KeyCode.J);
+        RunTo(6.05f);
         Run(0.2f);
         Assert.Equal(EState.eState_Dead, State);
+
+        Run(MapControl.backMoveDuration + 2 * Frame);
+        OneShot oneShot = Named<OneShot>("OneShot");
+        Assert.Equal(1f, oneShot.GetComponent<SpriteRenderer>().color.a);
+        Assert.True(oneShot.GetComponent<CapsuleCollider2D>().enabled);
+        Assert.Equal(GameScene.X(6f), Named<TwoShot>("TwoShot").transform.localPosition.x, 3);
     }
 
     [Fact]

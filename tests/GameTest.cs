@@ -49,7 +49,15 @@ public abstract class GameTest
     /// </summary>
     protected static void RunTo(float musicTime)
     {
-        for (int frame = 0; frame < 6000 && AudioManager.audioBGM.time < musicTime; frame++)
+        RunWhile(() => AudioManager.audioBGM.time < musicTime);
+    }
+
+    /// <summary>
+    /// Runs frames while the condition holds, for at most 100 s.
+    /// </summary>
+    protected static void RunWhile(Func<bool> condition)
+    {
+        for (int frame = 0; frame < 6000 && condition(); frame++)
         {
             Engine.Step(Frame);
         }

@@ -71,10 +71,7 @@ public class LevelTests : GameTest
     {
         StartGame();
         Coin coin = Find<Coin>();
-        while (UIManager.currentScore == 0)
-        {
-            Engine.Step(Frame);
-        }
+        RunWhile(() => UIManager.currentScore == 0);
         Run(0.05f);
         Assert.InRange(coin.GetComponent<SpriteRenderer>().color.a, 0.01f, 0.99f);
         Run(0.1f);
@@ -90,10 +87,7 @@ public class LevelTests : GameTest
         RunTo(2.5f);
         float farAtCheckpoint = far.position.x + (2.5f - MapControl.checkPointTime) * 0.2f;
         Assert.Null(Find<Coin>());
-        while (State != EState.eState_Dead)
-        {
-            Engine.Step(Frame);
-        }
+        RunWhile(() => State != EState.eState_Dead);
 
         Assert.False(AudioManager.audioBGM.isPlaying);
         Assert.Equal(MapControl.checkPointTime, AudioManager.audioBGM.time);

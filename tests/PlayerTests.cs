@@ -71,10 +71,7 @@ public class PlayerTests : GameTest
         Transform player = Find<PlayerControl>().transform;
         Tap(KeyCode.D);
         Tap(KeyCode.J);
-        while (State == EState.eState_Attack)
-        {
-            Engine.Step(Frame);
-        }
+        RunWhile(() => State == EState.eState_Attack);
         Assert.Equal(EState.eState_Fall, State);
         Assert.True(player.position.y > 0.1f);
         Run(0.3f);
@@ -112,10 +109,7 @@ public class PlayerTests : GameTest
         Run(0.5f);
         Key(KeyCode.D, false);
         Assert.Equal(EState.eState_Fall, State);
-        while (State == EState.eState_Fall)
-        {
-            Engine.Step(Frame);
-        }
+        RunWhile(() => State == EState.eState_Fall);
         Assert.Equal(EState.eState_Dead, State);
         Assert.Equal(70, UIManager.currentScore);
         Assert.Equal(70, Find<MapControl>().checkpointScore);

@@ -176,6 +176,12 @@ public class MapControl : MonoBehaviour
     /// </summary>
     public void ResetToCheckpoint()
     {
+        // 还没经过检查点时没有要恢复的Task
+        if (_melodyList == null)
+        {
+            return;
+        }
+
         // 恢复管理的Task
         foreach (Transform task in _melodyList)
         {

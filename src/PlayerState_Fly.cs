@@ -11,7 +11,9 @@ public class PlayerState_Fly : StateBase
     public override void Enter()
     {
         base.Enter();
-        // Snap to the start position so the flight begins from a known height.
+        // Kills any jump tween and snaps to the start position so the flight begins from a known
+        // height.
+        stateMachine.animator.gameObject.transform.DOKill();
         stateMachine.animator.gameObject.transform.position = PlayerControl.originPosition;//保险
 
         stateMachine.animator.Play("Fly", 0, 0f);

@@ -19,6 +19,8 @@ public class PlayerState_Jump : StateBase
         // Rise and fall each take jumpDuration, so a full jump lasts two of them.
         stateMachine.animator.Play("JumpUp", 0, 0f);
 
+        // Kills the tweens of a jump still in the air, so only this jump moves the player.
+        stateMachine.animator.gameObject.transform.DOKill();
         //不使用transform是为了得到绝对位置
         stateMachine.animator.gameObject.transform.DOMoveY(
             PlayerControl.jumpPosition.y,
@@ -39,8 +41,8 @@ public class PlayerState_Jump : StateBase
                 ).SetEase(Ease.InQuad)
                 .OnComplete(() =>
                     {
-                        // Only the jump that still owns the animation ends the state; an attack or
-                        // new jump changing the clip skips this.
+                        // Only the jump that still owns the animation ends the state; an attack
+                        // changing the clip, or the fall after it, skips this.
                         if (stateMachine.animator.GetCurrentAnimatorClipInfo(0)[0].clip.name == "JumpDown")
                         {
                             if (PlayerControl.isGround)
@@ -63,6 +65,7 @@ public class PlayerState_Jump : StateBase
         if (AutoInputManager.GetKeyDown(KeyCode.J) || AutoInputManager.GetKeyDown("J"))
         {
             stateMachine.ChangeState<PlayerState_Attack>((int)EState.eState_Attack);
+            return;
         }
 
         if (AutoInputManager.GetKeyDown(KeyCode.D) || AutoInputManager.GetKeyDown("D"))

@@ -103,6 +103,15 @@ public class LevelTests : GameTest
         Assert.True(AudioManager.audioBGM.isPlaying);
         RunTo(1.9f);
         Assert.Equal(10, UIManager.currentScore);
+
+        // 第一个检查点之前死亡：回到起点后音乐继续
+        Engine.Reset();
+        StartGame();
+        Named<SpikeControl>("Spike").transform.localPosition = new Vector3(GameScene.X(0.5f), 0, 0);
+        RunWhile(() => State != EState.eState_Dead);
+        Run(MapControl.backMoveDuration + 2 * Frame);
+        Assert.Equal(EState.eState_Run, State);
+        Assert.True(AudioManager.audioBGM.isPlaying);
     }
 
     [Fact]

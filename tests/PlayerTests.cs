@@ -28,6 +28,19 @@ public class PlayerTests : GameTest
         Run(0.6f);
         Tap(KeyCode.D);
         Assert.Equal(20, UIManager.currentScore);
+
+        // 空中在跳跃标记上再跳：第一跳的缓动不再拉回地面
+        Engine.Reset();
+        StartGame();
+        player = Find<PlayerControl>().transform;
+        RunTo(2.7f);
+        Tap(KeyCode.D);
+        RunTo(2.9f);
+        Tap(KeyCode.D);
+        Assert.Equal(20, UIManager.currentScore);
+        Run(0.35f);
+        Assert.Equal(EState.eState_Jump, State);
+        Assert.True(player.position.y > 0.2f);
     }
 
     [Fact]
@@ -95,6 +108,20 @@ public class PlayerTests : GameTest
         Key(KeyCode.D, false);
         Assert.Equal(100, UIManager.currentScore);
         Assert.Equal(EState.eState_Run, State);
+
+        // 跳跃中起飞：跳跃的缓动不再移动飞行中的玩家
+        Engine.Reset();
+        StartGame(true);
+        RunTo(11.5f);
+        AutoInputManager.Instance.isAutoPlay = false;
+        RunTo(11.75f);
+        Tap(KeyCode.D);
+        RunTo(11.85f);
+        Key(KeyCode.D, true);
+        Assert.Equal(EState.eState_Fly, State);
+        RunTo(12.5f);
+        Assert.Equal(EState.eState_Fly, State);
+        Assert.Equal(0f, Find<PlayerControl>().transform.position.y);
     }
 
     [Fact]

@@ -87,7 +87,7 @@ public class AutoInputManager : MonoBehaviour
 
     void LateUpdate()
     {
-        // ⭐ 1. 模拟的键盘状态推入余晖缓冲区
+        // 模拟的键盘状态推入余晖缓冲区
         foreach (KeyCode key in Instance.autoKeyStates.Keys.ToList())
         {
             // Snapshotting after every Update lets the next frame compare current to previous,

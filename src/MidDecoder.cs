@@ -15,8 +15,8 @@ public class MidDecoder : MonoBehaviour
     public string fileName;
 
     private MidiFile midiFile;
-    private Note[] array;
-    private int number;
+    private Note[] noteArray;
+    private int noteIndex;
     // Start is called before the first frame update
     void Start()
     {
@@ -25,12 +25,12 @@ public class MidDecoder : MonoBehaviour
 
     private void Update()
     {
-        // Converts one note per frame, so a file with N notes takes N frames to queue; array stays
-        // null if loading failed or there were no notes, so it is checked first.
-        if (array != null && number < array.Length)
+        // Converts one note per frame, so a file with N notes takes N frames to queue; noteArray
+        // stays null if loading failed or there were no notes, so it is checked first.
+        if (noteArray != null && noteIndex < noteArray.Length)
         {
             SaveData();
-            number++;
+            noteIndex++;
         }
     }
 
@@ -44,12 +44,12 @@ public class MidDecoder : MonoBehaviour
             Debug.Log("Notes Count: " + notes.Count);
             if (notes.Count > 0)
             {
-                // array is only assigned when notes exist; an empty file leaves it null, which
+                // noteArray is only assigned when notes exist; an empty file leaves it null, which
                 // Update checks.
-                array = new Note[notes.Count];
+                noteArray = new Note[notes.Count];
                 
-                notes.CopyTo(array, 0);
-                Debug.Log("MIDI Notes Loaded: " + array.Length);
+                notes.CopyTo(noteArray, 0);
+                Debug.Log("MIDI Notes Loaded: " + noteArray.Length);
             }
             else
             {
@@ -119,7 +119,7 @@ public class MidDecoder : MonoBehaviour
     //储存数据
     private void SaveData()
     {
-        var note = array[number];
+        var note = noteArray[noteIndex];
 
         // 获取键的按下时间（转换成秒）
         var pressTime = (float)TimeConverter.ConvertTo<MetricTimeSpan>(note.Time, midiFile.GetTempoMap()).TotalSeconds;
@@ -129,10 +129,10 @@ public class MidDecoder : MonoBehaviour
 
 
         // 只处理音符编号 60 到 71 之间的音符
-        if (array[number].NoteNumber / 12 == 5)
+        if (note.NoteNumber / 12 == 5)
         {
             // Only C, D, E and F map to keys; other notes in the range are dropped.
-            KeyCode keyCode = NoteNameToKey(array[number].NoteName);
+            KeyCode keyCode = NoteNameToKey(note.NoteName);
             if (keyCode != KeyCode.None)
             {
                 // 按下事件
@@ -152,7 +152,7 @@ public class MidDecoder : MonoBehaviour
             }    
         }
 
-        if(number == array.Length - 1)
+        if(noteIndex == noteArray.Length - 1)
         {
             Debug.Log("转换完成，总事件数：" + AutoInputManager.Instance.noteEvents.Count);
         }

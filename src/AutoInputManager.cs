@@ -136,7 +136,7 @@ public class AutoInputManager : MonoBehaviour
     #region static API
     public static bool GetKeyDown(KeyCode code)
     {
-        // 音乐敢总进度未触发跳过（断电防护）
+        // 音乐没在播放时不读取按键（断电防护）
         if (!AudioManager.audioBGM.isPlaying)
         {
             return false;
@@ -181,7 +181,7 @@ public class AutoInputManager : MonoBehaviour
 
     public static bool GetKeyDown(string buttonName)
     {
-        // 音乐敢总进度未触发跳过（断电防护）
+        // 音乐没在播放时不读取按键（断电防护）
         if (!AudioManager.audioBGM.isPlaying)
         {
             return false;

@@ -123,7 +123,7 @@ public class PlayerControl : MonoBehaviour, IStateMachineOwner
             });
     }
 
-    // 当嘴掉被击中敌人后会收到事件信号并调用，暂停碰撞检测防止后续依然触发检测导致多次叠加
+    // 攻击击中敌人后会收到事件信号并调用，暂停碰撞检测防止后续依然触发检测导致多次叠加
     public void HitSuccess()
     {
         UIManager.currentScore += 10;

@@ -17,11 +17,11 @@ public class AutoplayTests : GameTest
         Assert.Equal((3f, KeyCode.D, true), (first.triggerTime, first.keyCode, first.isPress));
         Assert.Equal(3.1f, AutoInputManager.Instance.noteEvents[1].triggerTime, 3);
 
-        while (AudioManager.audioBGM.time < 69.5f)
+        RunWhile(() =>
         {
-            Engine.Step(Frame);
             Assert.NotEqual(EState.eState_Dead, State);
-        }
+            return AudioManager.audioBGM.time < 69.5f;
+        });
         Assert.Equal(110, UIManager.currentScore);
         Assert.Equal(-GameScene.X(65f), Find<MapControl>().transform.position.x, 0.1);
     }
